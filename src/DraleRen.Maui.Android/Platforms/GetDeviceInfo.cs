@@ -1,0 +1,16 @@
+using Android.App;
+using Android.Content;
+using Android.Provider;
+
+namespace DraleRen.Maui.Platforms
+{
+    public static class GetDeviceInfo
+    {
+        public static string GetDeviceID()
+        {
+            var context = Android.App.Application.Context;
+            var id = Settings.Secure.GetString(context.ContentResolver, Settings.Secure.AndroidId);
+            return id;
+        }
+    }
+}

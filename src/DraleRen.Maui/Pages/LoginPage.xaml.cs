@@ -1,0 +1,22 @@
+namespace DraleRen.Maui.Pages;
+
+public partial class LoginPage : ContentPage
+{
+    public LoginPage()
+    {
+        InitializeComponent();
+
+        this.Loaded += (q, w) =>
+        {
+            if (this.Content != null)
+            {
+                var tap = new TapGestureRecognizer();
+                tap.Tapped += (s, e) =>
+                {
+                    DraleRen.Maui.Platforms.KeyboardHelper.HideKeyboard();
+                };
+                this.Content.GestureRecognizers.Add(tap);
+            }
+        };
+    }
+}
