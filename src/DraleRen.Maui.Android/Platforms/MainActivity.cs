@@ -1,0 +1,9 @@
+using Android.App;
+
+namespace DraleRen.Maui
+{
+    [Activity(MainLauncher = true)]
+    public class MainActivity : MauiAppCompatActivity
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace DraleRen.Maui.Pages;
+
+public partial class CheckinsPage : ContentPage
+{
+    public CheckinsPage()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,9 @@
+namespace DraleRen.Maui.Pages;
+
+public partial class TicketsPage : ContentPage
+{
+    public TicketsPage()
+    {
+        InitializeComponent();
+    }
+}

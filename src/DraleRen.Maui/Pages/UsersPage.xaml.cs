@@ -1,0 +1,9 @@
+namespace DraleRen.Maui.Pages;
+
+public partial class UsersPage : ContentPage
+{
+    public UsersPage()
+    {
+        InitializeComponent();
+    }
+}
