@@ -59,7 +59,7 @@ public sealed class Phone : SynchronizationContext
         {
             "type" => () => Type(rest),
             "tap" => () => Tap(rest),
-            "scan" => () => All<CameraBarcodeReaderView>(Navigation.CurrentPage).First().Detect(rest),
+            "scan" => () => All<CameraBarcodeReaderView>(Navigation.CurrentPage).FirstOrDefault()?.Detect(rest),
             "back" => () => Navigation.SendBackButtonPressed(),
             _ => throw new ArgumentException("commands: type <placeholder> <text>, tap [text], scan <text>, back, quit")
         });
@@ -105,7 +105,8 @@ public sealed class Phone : SynchronizationContext
 
     void Type(string rest)
     {
-        var entry = All<Entry>(Top).First(e => rest == e.Placeholder || rest.StartsWith(e.Placeholder + " "));
+        var entry = All<Entry>(Top).FirstOrDefault(e => rest == e.Placeholder || rest.StartsWith(e.Placeholder + " "))
+            ?? throw new ArgumentException($"no entry shows \"{rest}\"");
         entry.Text = rest[entry.Placeholder.Length..].TrimStart();
         Platform.CurrentActivity.CurrentFocus = new Android.Views.View(Platform.CurrentActivity);
     }
