@@ -221,6 +221,8 @@ public class CollectionView : View
         get => (IEnumerable)Get();
         set
         {
+            if (Equals(value, ItemsSource))
+                return;
             Set(value);
             items = [];
             foreach (var item in value ?? Array.Empty<object>())
