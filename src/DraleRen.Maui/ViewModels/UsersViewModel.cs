@@ -58,6 +58,7 @@ namespace DraleRen.Maui.ViewModels
             _qrScaned = true;
             SelectedUser = user;
             SelectedTicket = tickets;
+            _qrScaned = false;
         }
 
 
