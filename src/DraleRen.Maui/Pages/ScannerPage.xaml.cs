@@ -18,12 +18,12 @@ public partial class ScannerPage : ContentPage
     void Init()
     {
         this.RequestPermissionAsync();
-        Scanner.BarcodesDetected += Qr_Barkoder_IsDetecting;
+        Scanner.BarcodesDetected += OnBarcodesDetected;
     }
 
     async void RequestPermissionAsync()
     {
-        var status = await Microsoft.Maui.ApplicationModel.Permissions.RequestAsync<Microsoft.Maui.ApplicationModel.Permissions.Camera>();
+        await Microsoft.Maui.ApplicationModel.Permissions.RequestAsync<Microsoft.Maui.ApplicationModel.Permissions.Camera>();
     }
 
     async void OnCancelClicked(object sender, EventArgs e)
@@ -50,7 +50,7 @@ public partial class ScannerPage : ContentPage
         SystemResources.GoToBack();
     }
 
-    private void Qr_Barkoder_IsDetecting(object sender, BarcodeDetectionEventArgs result)
+    private void OnBarcodesDetected(object sender, BarcodeDetectionEventArgs result)
     {
         if (_qrdetected)
             return;
