@@ -8,7 +8,7 @@ public partial class HomePage : ContentPage
     public HomePage()
 	{
 		InitializeComponent();
-        Loaded += (q,w) =>
+        Loaded += (sender, args) =>
         {
             if(Content is not null)
             {

@@ -6,7 +6,7 @@ public partial class LoginPage : ContentPage
     {
         InitializeComponent();
 
-        this.Loaded += (q, w) =>
+        this.Loaded += (sender, args) =>
         {
             if (this.Content != null)
             {
