@@ -9,8 +9,7 @@ namespace DraleRen.Maui.Platforms
         public static string GetDeviceID()
         {
             var context = Android.App.Application.Context;
-            var id = Settings.Secure.GetString(context.ContentResolver, Settings.Secure.AndroidId);
-            return id;
+            return Settings.Secure.GetString(context.ContentResolver, Settings.Secure.AndroidId);
         }
     }
 }
