@@ -28,10 +28,10 @@ namespace DraleRen.Maui.Classes.MainObjects
     public class TicketsResponce
     {
         public string uniqueId { get; set; } = string.Empty;
-        public List<CheckinsResponce>? checkins { get; set; }
+        public List<CheckinEntry>? checkins { get; set; }
     }
 
-    public class CheckinsResponce
+    public class CheckinEntry
     {
         public bool success { get; set; }
         public string? message { get; set; }
@@ -40,6 +40,6 @@ namespace DraleRen.Maui.Classes.MainObjects
     public class CheckinResponse
     {
         public SearchResponce user { get; set; } = new();
-        public CheckinsResponce? lastCheckin { get; set; }
+        public CheckinEntry? lastCheckin { get; set; }
     }
 }
